@@ -1,0 +1,17 @@
+namespace Jaltavio.LinkedIn.Core
+{
+    /// <summary>
+    /// Same shape as LinkedInAnswerUpdate; only the class tells the two apart.
+    /// </summary>
+    public class LinkedInQuestionUpdate : LinkedInNetworkUpdate
+    {
+
+        public string Id { get; set; }
+
+        public string Title { get; set; }
+
+        public LinkedInProfile Author { get; set; }
+
+        public string Url { get; set; }
+	}
+}
