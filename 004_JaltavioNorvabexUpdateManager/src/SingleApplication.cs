@@ -74,8 +74,6 @@ namespace Jaltavio.Norvabex.UpdateManager
 					bool createdNew;
 					mutex = new Mutex(true, @"Global\" + mutexname, out createdNew);
 
-					if (!createdNew)
-						mutex.ReleaseMutex();
 					return (!createdNew);
 				}
 				catch (System.UnauthorizedAccessException)
