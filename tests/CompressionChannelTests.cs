@@ -15,7 +15,7 @@ namespace Jaltavio.Tests
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
         private static readonly string Repetitive = string.Concat(System.Linq.Enumerable.Repeat("compress me, ", 200));
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -82,7 +82,13 @@ namespace Jaltavio.Tests
         }
     }
 
-    public class UpdateManagerTests : IClassFixture<MainWindowFixture>
+    [CollectionDefinition("MainWindow")]
+    public class MainWindowCollection : ICollectionFixture<MainWindowFixture>
+    {
+    }
+
+    [Collection("MainWindow")]
+    public class UpdateManagerTests
     {
         private readonly MainWindowFixture m_Fixture;
 
