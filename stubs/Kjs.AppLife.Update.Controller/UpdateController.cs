@@ -43,18 +43,15 @@ namespace Kjs.AppLife.Update.Controller
 
     public class AvailableUpdate
     {
-        internal AvailableUpdate(string folder, Version version, long size)
+        internal AvailableUpdate(string folder, long size)
         {
             Folder = folder;
-            Version = version;
             Size = size;
         }
 
         internal string Folder { get; private set; }
 
         internal string DownloadFolder { get; set; }
-
-        public Version Version { get; private set; }
 
         public long Size { get; private set; }
 
@@ -121,7 +118,7 @@ namespace Kjs.AppLife.Update.Controller
                 return false;
             }
 
-            CurrentUpdate = new AvailableUpdate(UpdateLocation, newest, files.Sum(f => new FileInfo(f).Length));
+            CurrentUpdate = new AvailableUpdate(UpdateLocation, files.Sum(f => new FileInfo(f).Length));
             return true;
         }
 
