@@ -14,8 +14,8 @@ using Xunit;
 namespace Jaltavio.Tests
 {
     /// <summary>
-    /// Starts the update manager's window as Program.Main does, on its own UI thread, over the two
-    /// applications of this assembly's App.config: Installed (1.0.0.0) and Missing.
+    /// Starts the update manager's window hidden, as Program.Main does for /hidden, on its own UI
+    /// thread, over the two applications of this assembly's App.config: Installed (1.0.0.0) and Missing.
     /// </summary>
     public class MainWindowFixture : IDisposable
     {
@@ -32,7 +32,7 @@ namespace Jaltavio.Tests
             Window = new Form1();
             var shown = new ManualResetEventSlim();
             Window.Shown += (sender, e) => shown.Set();
-            m_UiThread = new Thread(() => SingleApplication.Run(Window, true));
+            m_UiThread = new Thread(() => SingleApplication.Run(Window, false));
             m_UiThread.SetApartmentState(ApartmentState.STA);
             m_UiThread.Start();
             shown.Wait(30000);
@@ -173,11 +173,10 @@ namespace Jaltavio.Tests
         [Fact]
         public void SecondInstanceShowsTheRunningWindow()
         {
-            m_Fixture.Ui(() => m_Fixture.Window.WindowState = FormWindowState.Minimized);
-
             Assert.False(SingleApplication.Run(new Form1(), true));
 
-            Assert.Equal(FormWindowState.Normal, m_Fixture.Ui(() => m_Fixture.Window.WindowState));
+            Assert.True(m_Fixture.Ui(() => m_Fixture.Window.WindowState == FormWindowState.Normal && m_Fixture.Window.ShowInTaskbar));
+            Assert.Equal(m_Fixture.ListedAtStart.Length, m_Fixture.Listed().Length);
         }
     }
 
