@@ -181,9 +181,12 @@ namespace Jaltavio.Tests
 
             public override bool CanBuildChannelFactory<TChannel>(BindingContext context) { return typeof(TChannel) == typeof(IOddChannel); }
 
+            /// <summary>The factory built last, to see what the compression factory does with it.</summary>
+            public static OddFactory Built;
+
             public override IChannelFactory<TChannel> BuildChannelFactory<TChannel>(BindingContext context)
             {
-                return (IChannelFactory<TChannel>)new OddFactory(context.Binding);
+                return (IChannelFactory<TChannel>)(Built = new OddFactory(context.Binding));
             }
         }
 
@@ -226,6 +229,19 @@ namespace Jaltavio.Tests
             var factory = binding.BuildChannelFactory<IOddChannel>(new BindingParameterCollection());
             factory.Open();
             Assert.Throws<NotSupportedException>(() => factory.CreateChannel(new EndpointAddress("odd://127.0.0.1/")));
+        }
+
+        [Fact]
+        public void ClosingOrAbortingTheFactoryReleasesTheTransportFactory()
+        {
+            var binding = new CustomBinding(new CompressionBindingElement(), new OddTransport());
+            foreach (Action<IChannelFactory> release in new Action<IChannelFactory>[] { f => f.Close(Timeout), f => f.EndClose(f.BeginClose(Timeout, null, null)), f => f.Abort() })
+            {
+                var factory = binding.BuildChannelFactory<IOddChannel>(new BindingParameterCollection());
+                factory.Open(Timeout);
+                release(factory);
+                Assert.Equal(CommunicationState.Closed, OddTransport.Built.State);
+            }
         }
 
         [Fact]

@@ -104,6 +104,29 @@ namespace WcfExtensions.ServiceModel.Channels
             _innerFactory.Open(timeout);
         }
 
+        protected override void OnClose(TimeSpan timeout)
+        {
+            base.OnClose(timeout);
+            _innerFactory.Close(timeout);
+        }
+
+        protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            base.OnClose(timeout);
+            return _innerFactory.BeginClose(timeout, callback, state);
+        }
+
+        protected override void OnEndClose(IAsyncResult result)
+        {
+            _innerFactory.EndClose(result);
+        }
+
+        protected override void OnAbort()
+        {
+            base.OnAbort();
+            _innerFactory.Abort();
+        }
+
         #endregion
 
         /// <summary>
