@@ -60,6 +60,12 @@ namespace Jaltavio.Tests
             });
         }
 
+        /// <summary>Throws while a stream that the mail form opened on the file is still open.</summary>
+        private static void OpenAlone(string path)
+        {
+            new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
         private bool MailFormOpen()
         {
             return m_Fixture.Ui(() => Application.OpenForms.OfType<SendMailForm>().Any());
@@ -83,22 +89,27 @@ namespace Jaltavio.Tests
             Assert.Contains("Subject: Update failed", mail);
             Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(a)), mail);
             Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(b)), mail);
+            OpenAlone(a);
+            OpenAlone(b);
         }
 
         [Fact]
         public void RefusedConnectionShowsTheErrorAndKeepsTheForm()
         {
+            var log = Path.GetTempFileName();
             var form = OpenMailForm();
-            Fill(form, CompressionChannelTests.FreePort().ToString());
+            Fill(form, CompressionChannelTests.FreePort().ToString(), log);
 
-            m_Fixture.Window.BeginInvoke(new MethodInvoker(((Button)m_Fixture.Find(form, "m_BtnSend")).PerformClick));
+            var click = m_Fixture.Window.BeginInvoke(new MethodInvoker(((Button)m_Fixture.Find(form, "m_BtnSend")).PerformClick));
             Form error = null;
             SpinWait.SpinUntil(() => (error = m_Fixture.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Error while sending mail"))) != null, 30000);
             Assert.NotNull(error);
             m_Fixture.Ui(() => { error.Close(); return 0; });
+            m_Fixture.Window.EndInvoke(click);
 
             Assert.True(MailFormOpen());
             Assert.Equal("Update failed", m_Fixture.Ui(() => m_Fixture.Find(form, "m_TxtSubject").Text));
+            OpenAlone(log);
             m_Fixture.Ui(() => { form.Close(); return 0; });
         }
     }

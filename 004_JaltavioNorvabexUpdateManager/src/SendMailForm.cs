@@ -45,10 +45,12 @@ namespace Jaltavio.Norvabex.UpdateManager
 		/// </summary>
 		private void m_BtnSend_Click(object sender, EventArgs e)
 		{
+			MailMessage message = null;
+			SmtpClient smtp = null;
 			try
 			{
 				// Create a message and set up the recipients.
-				MailMessage message = new MailMessage(
+				message = new MailMessage(
 					m_TxtFrom.Text,
 					"support@mailhost.example",
 					m_TxtSubject.Text,
@@ -62,7 +64,7 @@ namespace Jaltavio.Norvabex.UpdateManager
 				}
 
 				// Send the message.
-				SmtpClient smtp = new SmtpClient();
+				smtp = new SmtpClient();
 				smtp.Host = m_TxtHost.Text;
 				smtp.EnableSsl = m_ChkUseSSL.Checked;
 				int port;
@@ -85,6 +87,18 @@ namespace Jaltavio.Norvabex.UpdateManager
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.Message, "Error while sending mail");
+			}
+			finally
+			{
+				// The attachments are disposed by themselves too, as Mono's MailMessage.Dispose leaves
+				// the attached files open.
+				if (smtp != null)
+					smtp.Dispose();
+				if (message != null)
+				{
+					message.Attachments.Dispose();
+					message.Dispose();
+				}
 			}
 		}
 
