@@ -3,7 +3,7 @@ using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Threading.Tasks;
-using CommonServiceLocator;
+using Microsoft.Practices.ServiceLocation;
 using Jaltavio.Composite.SpringExtensions;
 using Jaltavio.Composite.SpringExtensions.Modules;
 using Jaltavio.LinkedIn.Core;

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using CommonServiceLocator;
+using Microsoft.Practices.ServiceLocation;
 using Jaltavio.Composite.SpringExtensions;
 using Jaltavio.Composite.SpringExtensions.Modules;
 using Jaltavio.Norvabex.Infrastructure;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommonServiceLocator;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Jaltavio.Composite.SpringExtensions
 {
