@@ -39,10 +39,10 @@ namespace WcfExtensions.ServiceModel.Channels
         /// <summary>
         /// Only the six shapes below are handled. Any other TChannelShape throws
         /// NotSupportedException when a channel is created, not when the factory is built. The
-        /// casts go through object because a generic parameter cannot be cast directly to an
-        /// interface.
+        /// casts to TChannelShape go through object because a class cannot be cast directly to a
+        /// generic parameter.
         /// </summary>
-        private TChannelShape SetChannel(TChannelShape innerChannel)
+        private TChannelShape WrapChannel(TChannelShape innerChannel)
         {
             if (innerChannel == null)
             {
@@ -51,27 +51,27 @@ namespace WcfExtensions.ServiceModel.Channels
 
             if (typeof(TChannelShape) == typeof(IOutputChannel))
             {
-                return (TChannelShape)(object)new CompressionOutputChannel<IOutputChannel>(this, (IOutputChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionOutputChannel<IOutputChannel>(this, (IOutputChannel)innerChannel);
             }
             if (typeof(TChannelShape) == typeof(IRequestChannel))
             {
-                return (TChannelShape)(object)new CompressionRequestChannel<IRequestChannel>(this, (IRequestChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionRequestChannel<IRequestChannel>(this, (IRequestChannel)innerChannel);
             }
             if (typeof(TChannelShape) == typeof(IOutputSessionChannel))
             {
-                return (TChannelShape)(object)new CompressionOutputSessionChannel(this, (IOutputSessionChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionOutputSessionChannel(this, (IOutputSessionChannel)innerChannel);
             }
             if (typeof(TChannelShape) == typeof(IRequestSessionChannel))
             {
-                return (TChannelShape)(object)new CompressionRequestSessionChannel(this, (IRequestSessionChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionRequestSessionChannel(this, (IRequestSessionChannel)innerChannel);
             }
             if (typeof(TChannelShape) == typeof(IDuplexChannel))
             {
-                return (TChannelShape)(object)new CompressionDuplexChannel<IDuplexChannel>(this, (IDuplexChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionDuplexChannel<IDuplexChannel>(this, (IDuplexChannel)innerChannel);
             }
             if (typeof(TChannelShape) == typeof(IDuplexSessionChannel))
             {
-                return (TChannelShape)(object)new CompressionDuplexSessionChannel(this, (IDuplexSessionChannel)(object)innerChannel);
+                return (TChannelShape)(object)new CompressionDuplexSessionChannel(this, (IDuplexSessionChannel)innerChannel);
             }
 
             throw new NotSupportedException(string.Format("Unsupported channel type {0} passed to channel factory.", typeof(TChannelShape)));
@@ -82,7 +82,7 @@ namespace WcfExtensions.ServiceModel.Channels
             // The inner channel is created first, so the wrapper always has a channel to delegate
             // to.
             var innerChannel = _innerFactory.CreateChannel(address, via);
-            return SetChannel(innerChannel);
+            return WrapChannel(innerChannel);
         }
 
 
