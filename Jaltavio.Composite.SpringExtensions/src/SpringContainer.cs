@@ -49,10 +49,10 @@ namespace Jaltavio.Composite.SpringExtensions
 
             // With exactly one entry, the first MoveNext always succeeds and Value holds that
             // object.
-            var dictionary = objects.GetEnumerator();
-            dictionary.MoveNext();
+            var enumerator = objects.GetEnumerator();
+            enumerator.MoveNext();
 
-            return dictionary.Value;
+            return enumerator.Value;
         }
 
         /// <summary>
@@ -70,11 +70,11 @@ namespace Jaltavio.Composite.SpringExtensions
                 return null;
             }
 
-            var dictionary = objects.GetEnumerator();
+            var enumerator = objects.GetEnumerator();
 
-            if (dictionary.MoveNext())
+            if (enumerator.MoveNext())
             {
-                return dictionary.Value;
+                return enumerator.Value;
             }
 
             return null;
@@ -93,12 +93,12 @@ namespace Jaltavio.Composite.SpringExtensions
                 throw new ArgumentException("More or less then one object was found of type " + type.Name);
             }
 
-            var dictionary = objects.GetEnumerator();
-            dictionary.MoveNext();
+            var enumerator = objects.GetEnumerator();
+            enumerator.MoveNext();
 
             // The cast cannot fail in practice because GetObjectsOfType only returns objects
             // assignable to T.
-            return (T) dictionary.Value;
+            return (T) enumerator.Value;
         }
 
         /// <summary>
@@ -116,11 +116,11 @@ namespace Jaltavio.Composite.SpringExtensions
                 return default(T);
             }
 
-            var dictionary = objects.GetEnumerator();
+            var enumerator = objects.GetEnumerator();
 
-            if (dictionary.MoveNext())
+            if (enumerator.MoveNext())
             {
-                return (T)dictionary.Value;
+                return (T)enumerator.Value;
             }
 
             return default(T);

@@ -78,8 +78,8 @@ namespace Jaltavio.Composite.SpringExtensions.Modules
 
       // Passing true makes an unresolvable name throw instead of returning null; the type also
       // needs a public parameterless constructor.
-      var moduleType = Activator.CreateInstance(Type.GetType(moduleTypeName, true));
-      var module = moduleType as IModuleConfiguration;
+      var instance = Activator.CreateInstance(Type.GetType(moduleTypeName, true));
+      var module = instance as IModuleConfiguration;
 
       // A type that does not implement IModuleConfiguration is still instantiated but is then
       // silently ignored.
