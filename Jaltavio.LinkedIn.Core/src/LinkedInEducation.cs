@@ -10,8 +10,8 @@ namespace Jaltavio.LinkedIn.Core
     /// Null means no date was given; setters store values unchecked, so EndDate may precede
     /// StartDate.
     /// </summary>
-    private DateTime? _StartDate;
-    private DateTime? _EndDate;
+    private DateTime? _startDate;
+    private DateTime? _endDate;
 
     public string SchoolName
     {
@@ -27,14 +27,14 @@ namespace Jaltavio.LinkedIn.Core
 
     public DateTime? StartDate
     {
-      get => _StartDate;
-      set => _StartDate = value;
+      get => _startDate;
+      set => _startDate = value;
     }
 
     public DateTime? EndDate
     {
-      get => _EndDate;
-      set => _EndDate = value;
+      get => _endDate;
+      set => _endDate = value;
     }
   }
 }
