@@ -14,7 +14,7 @@ namespace Jaltavio.Norvabex.UpdateManager
 	/// </summary>
 	public class UpdateableApp : IDisposable
 	{
-		private Kjs.AppLife.Update.Controller.UpdateController m_Controller;
+		private UpdateController m_Controller;
 		private bool disposed;
 		private string m_Name;
 		private string m_AppPath;
@@ -23,11 +23,11 @@ namespace Jaltavio.Norvabex.UpdateManager
 		/// </summary>
 		private UpdateableApp()
 		{
-			this.m_Controller = new Kjs.AppLife.Update.Controller.UpdateController();
+			this.m_Controller = new UpdateController();
 			RefreshProxySettings();
 		}
 
-		public Kjs.AppLife.Update.Controller.UpdateController Controller
+		public UpdateController Controller
 		{
 			get
 			{
@@ -100,16 +100,9 @@ namespace Jaltavio.Norvabex.UpdateManager
 			string publicKeyToken,
 			string elevationType)
 		{
-			UpdateableApp updateableApp;
-
-			UpdateableApp updateableAppInner = new UpdateableApp();
-
-
-			updateableAppInner.AppPath = hostExePath;
-			updateableAppInner.Name = appName;
-			updateableApp = updateableAppInner;
-
-
+			UpdateableApp updateableApp = new UpdateableApp();
+			updateableApp.AppPath = hostExePath;
+			updateableApp.Name = appName;
 
 			updateableApp.Controller.ApplicationId = appId;
 			updateableApp.Controller.UpdateLocation = updateLocation;
